@@ -75,4 +75,165 @@ public class MedAcceptTests
         Assert.Contains("alert('Please Select The Patient id Atfirst.')", browser.Page);
         Assert.False(browser.Shows("gv_outmed"));
     }
+
+    [Fact]
+    public async Task Sell_takes_the_quantity_off_the_outlet_and_records_the_sale_once_per_bill()
+    {
+        int hid = Db.NewHospital();
+        Db.Stock(hid, "Tablet", "M1", "Paracetamol", 100, 10);
+        Db.Stock(hid, "Tablet", "M2", "Aspirin", 50, 5);
+        Db.Prescribe(hid, "P1", "M1", "Paracetamol", 4);
+        Db.Prescribe(hid, "P1", "M2", "Aspirin", 1);
+        var browser = await Patient(hid, "P1");
+        string bill = browser.Text("lblbill");
+
+        await browser.ClickInRow("Paracetamol", "LinkButton3");
+        Assert.Equal(("10", "100"), (browser.Text("Label13"), browser.Text("Label14")));
+        Assert.Equal(("Ravi Kumar", "9800000001", "Dr. Sen"), (browser.Text("lbl_patient"), browser.Text("lbl_patient_phn"), browser.Text("lbl_doctorname")));
+        await browser.Click("ImageButton1", ("TextBox2", "after food"), ("TextBox3", "40"));
+        Assert.Equal(6, Db.Scalar("select outlet from mastermedicine where hid=$1 and Medicine_Id='M1'", hid));
+        Assert.Equal(true, Db.Scalar("select send_status='1' and amount='40' and send_info='after food' and billno=$2 and s_date=current_date" +
+            " from out_medicine where hid=$1 and medid='M1'", hid, bill));
+        Assert.Equal("Paracetamol 4 40", Db.Scalar("select medname||' '||quantity||' '||amount from cus_mid_details where hid=$1 and bill=$2", hid, bill));
+        Assert.Equal("Ravi Kumar Dr. Sen 9800000001", Db.Scalar("select pname||' '||docname||' '||phno from med_customer where hid=$1 and bill=$2", hid, bill));
+        Assert.True(browser.Shows("LinkButton2"));
+        Assert.Matches("<td>Paracetamol</td>.*<td>Done</td>", browser.Page);
+
+        await browser.ClickInRow("Aspirin", "LinkButton3");
+        await browser.Click("ImageButton1", ("TextBox3", "12"));
+        Assert.Equal(4, Db.Scalar("select outlet from mastermedicine where hid=$1 and Medicine_Id='M2'", hid));
+        Assert.Equal(2L, Db.Scalar("select count(*) from cus_mid_details where hid=$1 and bill=$2", hid, bill));
+        Assert.Equal(1L, Db.Scalar("select count(*) from med_customer where hid=$1", hid));
+    }
+
+    [Fact]
+    public async Task Sell_refuses_more_than_the_outlet_stock_and_a_medicine_missing_from_the_master()
+    {
+        int hid = Db.NewHospital();
+        Db.Stock(hid, "Tablet", "M1", "Paracetamol", 100, 10);
+        Db.Prescribe(hid, "P1", "M1", "Paracetamol", 11);
+        Db.Prescribe(hid, "P1", "M9", "Unlisted", 1);
+        var browser = await Patient(hid, "P1");
+
+        await browser.ClickInRow("Paracetamol", "LinkButton3");
+        Assert.True(browser.Shows("tbl_entryform"));
+        await browser.Click("ImageButton4");
+        Assert.False(browser.Shows("tbl_entryform"));
+        Assert.True(browser.Shows("gv_outmed"));
+
+        await browser.ClickInRow("Paracetamol", "LinkButton3");
+        await browser.Click("ImageButton1", ("TextBox3", "110"));
+        Assert.Contains("alert('Unit(s) Should Be Less Than The Available Unit(s).')", browser.Page);
+        await browser.ClickInRow("Unlisted", "LinkButton3");
+        await browser.Click("ImageButton1", ("TextBox3", "5"));
+        Assert.Contains("alert('No Medicine Found.Change The Medicine With The Help Of EDIT Option.')", browser.Page);
+
+        Assert.Equal(10, Db.Scalar("select outlet from mastermedicine where hid=$1", hid));
+        Assert.Equal(0L, Db.Scalar("select count(*) from out_medicine where hid=$1 and send_status<>'0'", hid));
+        Assert.Equal(0L, Db.Scalar("select count(*) from cus_mid_details where hid=$1", hid));
+        Assert.Equal(0L, Db.Scalar("select count(*) from med_customer where hid=$1", hid));
+    }
+
+    [Fact]
+    public async Task Delete_removes_the_prescribed_medicine_and_fails_on_a_row_that_no_longer_matches()
+    {
+        int hid = Db.NewHospital();
+        Db.Prescribe(hid, "P1", "M1", "Paracetamol", 2);
+        Db.Prescribe(hid, "P1", "M2", "Aspirin", 3);
+        Db.Prescribe(hid, "P1", "M3", "Cetirizine", 1);
+        var browser = await Patient(hid, "P1");
+
+        await browser.ClickInRow("Paracetamol", "LinkButton5");
+        Assert.Contains("alert('Deletion Successfully Done.')", browser.Page);
+        Assert.Equal("M2 M3", Db.Scalar("select string_agg(medid, ' ' order by medid) from out_medicine where hid=$1", hid));
+        Assert.DoesNotContain("Paracetamol", browser.Page);
+
+        Db.Execute("update out_medicine set quantity=7 where hid=$1 and medid='M2'", hid);
+        await browser.ClickInRow("Aspirin", "LinkButton5");
+        Assert.Contains("alert('Deletion Faild. Try Again Later.')", browser.Page);
+        Assert.Equal(2L, Db.Scalar("select count(*) from out_medicine where hid=$1", hid));
+    }
+
+    [Fact]
+    public async Task Edit_saves_a_new_quantity_and_through_change_another_group_and_medicine()
+    {
+        int hid = Db.NewHospital();
+        Db.Stock(hid, "Tablet", "M1", "Paracetamol", 100, 10);
+        Db.Stock(hid, "Syrup", "S1", "Benadryl", 20, 5);
+        Db.Stock(hid, "Syrup", "S2", "Ascoril", 20, 5);
+        Db.Prescribe(hid, "P1", "M1", "Paracetamol", 4);
+        var browser = await Patient(hid, "P1");
+
+        await browser.ClickInRow("Paracetamol", "LinkButton4");
+        Assert.Equal(("Tablet", "Paracetamol", "P1"), (browser.Text("Label1"), browser.Text("Label4"), browser.Text("Label6")));
+        await browser.Click("ImageButton2", ("txtquantity", "6"));
+        Assert.Contains("alert('Updation Successfully Done.')", browser.Page);
+        Assert.Equal("Tablet M1 Paracetamol 6", Db.Scalar("select grpname||' '||medid||' '||medname||' '||quantity from out_medicine where hid=$1", hid));
+
+        await browser.ClickInRow("Paracetamol", "LinkButton4");
+        await browser.PostBack("lnk_change");
+        Assert.Equal(["Select Group Name", "Syrup", "Tablet"], browser.Options("DropDownList2").Order());
+        await browser.PostBack("DropDownList2", ("DropDownList2", "Syrup"));
+        Assert.Equal(["Ascoril", "Benadryl", "Select Medicine Name"], browser.Options("DropDownList3").Order());
+        await browser.Click("ImageButton2", ("DropDownList3", "S2"), ("txtquantity", "2"));
+        Assert.Equal("Syrup S2 Ascoril 2", Db.Scalar("select grpname||' '||medid||' '||medname||' '||quantity from out_medicine where hid=$1", hid));
+    }
+
+    [Fact]
+    public async Task Edit_asks_for_group_and_medicine_and_cancel_keeps_the_old_ones()
+    {
+        int hid = Db.NewHospital();
+        Db.Stock(hid, "Tablet", "M1", "Paracetamol", 100, 10);
+        Db.Stock(hid, "Syrup", "S1", "Benadryl", 20, 5);
+        Db.Prescribe(hid, "P1", "M1", "Paracetamol", 4);
+        var browser = await Patient(hid, "P1");
+
+        await browser.ClickInRow("Paracetamol", "LinkButton4");
+        await browser.PostBack("lnk_change");
+        await browser.Click("ImageButton2");
+        Assert.Contains("alert('Please Select The Group Name.')", browser.Page);
+        await browser.PostBack("DropDownList2", ("DropDownList2", "Syrup"));
+        await browser.Click("ImageButton2");
+        Assert.Contains("alert('Please Select The Medicine Name.')", browser.Page);
+
+        await browser.PostBack("lnk_cancel");
+        Assert.False(browser.Shows("DropDownList2"));
+        await browser.Click("ImageButton2", ("txtquantity", "5"));
+        Assert.Equal("Tablet M1 Paracetamol 5", Db.Scalar("select grpname||' '||medid||' '||medname||' '||quantity from out_medicine where hid=$1", hid));
+
+        await browser.ClickInRow("Paracetamol", "LinkButton4");
+        await browser.Click("ImageButton3");
+        Assert.False(browser.Shows("tbl_edit"));
+        Assert.True(browser.Shows("gv_outmed"));
+    }
+
+    [Fact]
+    public async Task Print_asks_to_sell_all_then_sums_the_bill_and_goes_to_the_bill_print()
+    {
+        int hid = Db.NewHospital();
+        Db.Stock(hid, "Tablet", "M1", "Paracetamol", 100, 10);
+        Db.Stock(hid, "Tablet", "M2", "Aspirin", 50, 5);
+        Db.Prescribe(hid, "P1", "M1", "Paracetamol", 4);
+        Db.Prescribe(hid, "P1", "M2", "Aspirin", 1);
+        var browser = await Patient(hid, "P1");
+        string bill = browser.Text("lblbill");
+
+        await browser.ClickInRow("Paracetamol", "LinkButton3");
+        await browser.Click("ImageButton1", ("TextBox3", "40"));
+        await browser.PostBack("LinkButton2");
+        Assert.Contains("alert('Please Sell All Medicine.')", browser.Page);
+
+        await browser.ClickInRow("Aspirin", "LinkButton3");
+        await browser.Click("ImageButton1", ("TextBox3", "25.5"));
+        await browser.PostBack("LinkButton2");
+        Assert.Equal(HttpStatusCode.Found, browser.Response.StatusCode);
+        Assert.Equal("65.5", Db.Scalar("select amount from med_customer where hid=$1 and bill=$2", hid, bill));
+        string print = browser.Response.Headers.Location!.OriginalString;
+        Assert.StartsWith($"/print_doctor_medicine.aspx?bill={bill}&", print);
+
+        await browser.Get(print);
+        Assert.Equal((bill, "P1", "Ravi Kumar", "Dr. Sen", "65.5"),
+            (browser.Text("lbl_bill"), browser.Text("lbl_pid"), browser.Text("lbl_patient"), browser.Text("lbl_doctor"), browser.Text("lbl_amount")));
+        Assert.Matches("<td>Paracetamol</td><td>4</td><td>40</td>.*<td>Aspirin</td><td>1</td><td>25.5</td>", browser.Page.ReplaceLineEndings(""));
+    }
 }
