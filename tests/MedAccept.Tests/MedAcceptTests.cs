@@ -12,6 +12,27 @@ public class MedAcceptTests
         return browser;
     }
 
+    // Patient P1 with Paracetamol (4 of an outlet stock of 10) and Aspirin (1 of 5) prescribed, selected.
+    static async Task<(Browser, int Hid, string Bill)> TwoMedicines()
+    {
+        int hid = Db.NewHospital();
+        Db.Stock(hid, "Tablet", "M1", "Paracetamol", 100, 10);
+        Db.Stock(hid, "Tablet", "M2", "Aspirin", 50, 5);
+        Db.Prescribe(hid, "P1", "M1", "Paracetamol", 4);
+        Db.Prescribe(hid, "P1", "M2", "Aspirin", 1);
+        var browser = await Patient(hid, "P1");
+        return (browser, hid, browser.Text("lblbill"));
+    }
+
+    static async Task Sell(Browser browser, string medicine, string amount)
+    {
+        await browser.ClickInRow(medicine, "LinkButton3");
+        await browser.Click("ImageButton1", ("TextBox3", amount));
+    }
+
+    static object? Prescription(int hid) =>
+        Db.Scalar("select grpname||' '||medid||' '||medname||' '||quantity from out_medicine where hid=$1", hid);
+
     [Fact]
     public async Task Guard_sends_a_visitor_without_session_to_sign_in_and_opens_with_tables_hidden()
     {
@@ -77,16 +98,9 @@ public class MedAcceptTests
     }
 
     [Fact]
-    public async Task Sell_takes_the_quantity_off_the_outlet_and_records_the_sale_once_per_bill()
+    public async Task Sell_takes_the_quantity_off_the_outlet_and_records_the_sale()
     {
-        int hid = Db.NewHospital();
-        Db.Stock(hid, "Tablet", "M1", "Paracetamol", 100, 10);
-        Db.Stock(hid, "Tablet", "M2", "Aspirin", 50, 5);
-        Db.Prescribe(hid, "P1", "M1", "Paracetamol", 4);
-        Db.Prescribe(hid, "P1", "M2", "Aspirin", 1);
-        var browser = await Patient(hid, "P1");
-        string bill = browser.Text("lblbill");
-
+        var (browser, hid, bill) = await TwoMedicines();
         await browser.ClickInRow("Paracetamol", "LinkButton3");
         Assert.Equal(("10", "100"), (browser.Text("Label13"), browser.Text("Label14")));
         Assert.Equal(("Ravi Kumar", "9800000001", "Dr. Sen"), (browser.Text("lbl_patient"), browser.Text("lbl_patient_phn"), browser.Text("lbl_doctorname")));
@@ -98,12 +112,6 @@ public class MedAcceptTests
         Assert.Equal("Ravi Kumar Dr. Sen 9800000001", Db.Scalar("select pname||' '||docname||' '||phno from med_customer where hid=$1 and bill=$2", hid, bill));
         Assert.True(browser.Shows("LinkButton2"));
         Assert.Matches("<td>Paracetamol</td>.*<td>Done</td>", browser.Page);
-
-        await browser.ClickInRow("Aspirin", "LinkButton3");
-        await browser.Click("ImageButton1", ("TextBox3", "12"));
-        Assert.Equal(4, Db.Scalar("select outlet from mastermedicine where hid=$1 and Medicine_Id='M2'", hid));
-        Assert.Equal(2L, Db.Scalar("select count(*) from cus_mid_details where hid=$1 and bill=$2", hid, bill));
-        Assert.Equal(1L, Db.Scalar("select count(*) from med_customer where hid=$1", hid));
     }
 
     [Fact]
@@ -121,11 +129,9 @@ public class MedAcceptTests
         Assert.False(browser.Shows("tbl_entryform"));
         Assert.True(browser.Shows("gv_outmed"));
 
-        await browser.ClickInRow("Paracetamol", "LinkButton3");
-        await browser.Click("ImageButton1", ("TextBox3", "110"));
+        await Sell(browser, "Paracetamol", "110");
         Assert.Contains("alert('Unit(s) Should Be Less Than The Available Unit(s).')", browser.Page);
-        await browser.ClickInRow("Unlisted", "LinkButton3");
-        await browser.Click("ImageButton1", ("TextBox3", "5"));
+        await Sell(browser, "Unlisted", "5");
         Assert.Contains("alert('No Medicine Found.Change The Medicine With The Help Of EDIT Option.')", browser.Page);
 
         Assert.Equal(10, Db.Scalar("select outlet from mastermedicine where hid=$1", hid));
@@ -168,7 +174,7 @@ public class MedAcceptTests
         Assert.Equal(("Tablet", "Paracetamol", "P1"), (browser.Text("Label1"), browser.Text("Label4"), browser.Text("Label6")));
         await browser.Click("ImageButton2", ("txtquantity", "6"));
         Assert.Contains("alert('Updation Successfully Done.')", browser.Page);
-        Assert.Equal("Tablet M1 Paracetamol 6", Db.Scalar("select grpname||' '||medid||' '||medname||' '||quantity from out_medicine where hid=$1", hid));
+        Assert.Equal("Tablet M1 Paracetamol 6", Prescription(hid));
 
         await browser.ClickInRow("Paracetamol", "LinkButton4");
         await browser.PostBack("lnk_change");
@@ -176,7 +182,7 @@ public class MedAcceptTests
         await browser.PostBack("DropDownList2", ("DropDownList2", "Syrup"));
         Assert.Equal(["Ascoril", "Benadryl", "Select Medicine Name"], browser.Options("DropDownList3").Order());
         await browser.Click("ImageButton2", ("DropDownList3", "S2"), ("txtquantity", "2"));
-        Assert.Equal("Syrup S2 Ascoril 2", Db.Scalar("select grpname||' '||medid||' '||medname||' '||quantity from out_medicine where hid=$1", hid));
+        Assert.Equal("Syrup S2 Ascoril 2", Prescription(hid));
     }
 
     [Fact]
@@ -199,7 +205,7 @@ public class MedAcceptTests
         await browser.PostBack("lnk_cancel");
         Assert.False(browser.Shows("DropDownList2"));
         await browser.Click("ImageButton2", ("txtquantity", "5"));
-        Assert.Equal("Tablet M1 Paracetamol 5", Db.Scalar("select grpname||' '||medid||' '||medname||' '||quantity from out_medicine where hid=$1", hid));
+        Assert.Equal("Tablet M1 Paracetamol 5", Prescription(hid));
 
         await browser.ClickInRow("Paracetamol", "LinkButton4");
         await browser.Click("ImageButton3");
@@ -210,21 +216,14 @@ public class MedAcceptTests
     [Fact]
     public async Task Print_asks_to_sell_all_then_sums_the_bill_and_goes_to_the_bill_print()
     {
-        int hid = Db.NewHospital();
-        Db.Stock(hid, "Tablet", "M1", "Paracetamol", 100, 10);
-        Db.Stock(hid, "Tablet", "M2", "Aspirin", 50, 5);
-        Db.Prescribe(hid, "P1", "M1", "Paracetamol", 4);
-        Db.Prescribe(hid, "P1", "M2", "Aspirin", 1);
-        var browser = await Patient(hid, "P1");
-        string bill = browser.Text("lblbill");
-
-        await browser.ClickInRow("Paracetamol", "LinkButton3");
-        await browser.Click("ImageButton1", ("TextBox3", "40"));
+        var (browser, hid, bill) = await TwoMedicines();
+        await Sell(browser, "Paracetamol", "40");
         await browser.PostBack("LinkButton2");
         Assert.Contains("alert('Please Sell All Medicine.')", browser.Page);
 
-        await browser.ClickInRow("Aspirin", "LinkButton3");
-        await browser.Click("ImageButton1", ("TextBox3", "25.5"));
+        await Sell(browser, "Aspirin", "25.5");
+        Assert.Equal(2L, Db.Scalar("select count(*) from cus_mid_details where hid=$1 and bill=$2", hid, bill));
+        Assert.Equal(1L, Db.Scalar("select count(*) from med_customer where hid=$1", hid));
         await browser.PostBack("LinkButton2");
         Assert.Equal(HttpStatusCode.Found, browser.Response.StatusCode);
         Assert.Equal("65.5", Db.Scalar("select amount from med_customer where hid=$1 and bill=$2", hid, bill));
