@@ -187,6 +187,14 @@ sealed class TdsSession(Stream net, string postgres)
         return text.ToString();
     }
 
+    // The TDS type that a column's values go as: INTN, FLTN, DATETIMN of that size, or nvarchar(4000) (size 0).
+    static (byte Token, byte Size) TdsType(Type type) =>
+        type == typeof(int) || type == typeof(short) ? ((byte)0x26, (byte)4)
+        : type == typeof(long) ? ((byte)0x26, (byte)8)
+        : type == typeof(double) || type == typeof(float) || type == typeof(decimal) ? ((byte)0x6D, (byte)8)
+        : type == typeof(DateTime) ? ((byte)0x6F, (byte)8)
+        : ((byte)0xE7, (byte)0);
+
     static void WriteColumns(MemoryStream reply, NpgsqlDataReader reader)
     {
         reply.WriteByte(0x81); // COLMETADATA
@@ -194,12 +202,9 @@ sealed class TdsSession(Stream net, string postgres)
         for (int i = 0; i < reader.FieldCount; i++)
         {
             reply.Write([0, 0, 0, 0, 1, 0]); // user type, flags: nullable
-            var type = reader.GetFieldType(i);
-            if (type == typeof(int) || type == typeof(short)) reply.Write([0x26, 4]);
-            else if (type == typeof(long)) reply.Write([0x26, 8]);
-            else if (type == typeof(double) || type == typeof(float) || type == typeof(decimal)) reply.Write([0x6D, 8]);
-            else if (type == typeof(DateTime)) reply.Write([0x6F, 8]);
-            else reply.Write([0xE7, 0x40, 0x1F, .. Collation]); // nvarchar(4000)
+            var (token, size) = TdsType(reader.GetFieldType(i));
+            if (size > 0) reply.Write([token, size]);
+            else reply.Write([token, 0x40, 0x1F, .. Collation]); // nvarchar(4000)
             WriteBVarChar(reply, reader.GetName(i));
         }
     }
@@ -209,28 +214,22 @@ sealed class TdsSession(Stream net, string postgres)
         reply.WriteByte(0xD1); // ROW
         for (int i = 0; i < reader.FieldCount; i++)
         {
-            var type = reader.GetFieldType(i);
-            bool isNull = reader.IsDBNull(i);
-            if (type == typeof(int) || type == typeof(short) || type == typeof(long))
+            var (token, size) = TdsType(reader.GetFieldType(i));
+            if (reader.IsDBNull(i))
             {
-                int size = type == typeof(long) ? 8 : 4;
-                reply.WriteByte((byte)(isNull ? 0 : size));
-                if (!isNull) reply.Write(BitConverter.GetBytes(Convert.ToInt64(reader.GetValue(i))), 0, size);
+                if (size > 0) reply.WriteByte(0);
+                else WriteShort(reply, 0xFFFF);
+                continue;
             }
-            else if (type == typeof(double) || type == typeof(float) || type == typeof(decimal))
+            if (size > 0) reply.WriteByte(size);
+            if (token == 0x26) reply.Write(BitConverter.GetBytes(Convert.ToInt64(reader.GetValue(i))), 0, size);
+            else if (token == 0x6D) reply.Write(BitConverter.GetBytes(Convert.ToDouble(reader.GetValue(i))));
+            else if (token == 0x6F)
             {
-                reply.WriteByte((byte)(isNull ? 0 : 8));
-                if (!isNull) reply.Write(BitConverter.GetBytes(Convert.ToDouble(reader.GetValue(i))));
-            }
-            else if (type == typeof(DateTime))
-            {
-                reply.WriteByte((byte)(isNull ? 0 : 8));
-                if (isNull) continue;
                 var value = reader.GetDateTime(i);
                 reply.Write(BitConverter.GetBytes((value.Date - new DateTime(1900, 1, 1)).Days));
                 reply.Write(BitConverter.GetBytes((int)(value.TimeOfDay.Ticks * 3 / 100000))); // 1/300 s
             }
-            else if (isNull) WriteShort(reply, 0xFFFF);
             else
             {
                 var bytes = Encoding.Unicode.GetBytes(reader.GetValue(i).ToString()!);
