@@ -1,5 +1,6 @@
 // SQL Server stand-in (not SQL Server): it speaks only the part of TDS 7.4 that System.Data.SqlClient sends
-// for this project's pages (PRELOGIN, LOGIN7, RPC requests) and runs each request on PostgreSQL through Npgsql.
+// for this project's pages (PRELOGIN, LOGIN7, RPC and transaction requests) and runs each request on PostgreSQL
+// through Npgsql.
 // Usage: SqlServer <port on 127.0.0.1> <PostgreSQL connection string>
 using System.Net;
 using System.Net.Sockets;
@@ -32,6 +33,7 @@ sealed class TdsSession(Stream net, string postgres)
                 if (type == 0x12) Send(PreLogin());
                 else if (type == 0x10) Send(Login());
                 else if (type == 0x03) Send(Rpc());
+                else if (type == 0x0E) Send(Transaction());
                 else throw new NotSupportedException($"TDS message type {type}");
             }
         }
@@ -152,6 +154,30 @@ sealed class TdsSession(Stream net, string postgres)
             WriteError(reply, e.Message);
             WriteDone(reply, DoneProc, DoneError, 0, 0);
         }
+        return reply;
+    }
+
+    // A transaction manager request: begin (at its isolation level), commit or rollback, run as that PostgreSQL
+    // statement, and answered with the ENVCHANGE that gives SqlClient the transaction's descriptor or ends it.
+    MemoryStream Transaction()
+    {
+        pos += BitConverter.ToInt32(msg, pos); // ALL_HEADERS
+        int request = ReadShort();
+        string[] levels = ["", " isolation level read uncommitted", " isolation level read committed",
+            " isolation level repeatable read", " isolation level serializable", " isolation level repeatable read"];
+        var (sql, change) = request switch
+        {
+            5 => ("begin" + levels[msg[pos]], 8),
+            7 => ("commit", 9),
+            8 => ("rollback", 10),
+            _ => throw new NotSupportedException($"TDS transaction request {request}"),
+        };
+        using (var cmd = new NpgsqlCommand(sql, db)) cmd.ExecuteNonQuery();
+        byte[] descriptor = [8, 1, 0, 0, 0, 0, 0, 0, 0];
+        var reply = new MemoryStream();
+        // ENVCHANGE: a begin gives the new descriptor, a commit or rollback the old one
+        reply.Write([0xE3, 11, 0, (byte)change, .. change == 8 ? descriptor : [0], .. change == 8 ? [0] : descriptor]);
+        WriteDone(reply, Done, 0, 0, 0);
         return reply;
     }
 
