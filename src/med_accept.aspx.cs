@@ -361,8 +361,11 @@ public partial class med_accept : System.Web.UI.Page
 
             right_time();
             cnn.Open();
+            // One transaction for the sale: the stock is taken off only with the sale recorded, and a concurrent sale of
+            // the same medicine fails instead of overwriting this one's stock. Closing cnn rolls back what is not committed.
+            SqlTransaction tran = cnn.BeginTransaction(IsolationLevel.RepeatableRead);
             qry_list = "select * from out_medicine where hid=@hid and pid=@pid";
-            cmd = new SqlCommand(qry_list, cnn);
+            cmd = new SqlCommand(qry_list, cnn, tran);
             cmd.Parameters.AddWithValue("@hid", Convert.ToInt32(Session["hhid"].ToString()));
             cmd.Parameters.AddWithValue("@pid", ViewState["pid"].ToString());
 
@@ -373,7 +376,7 @@ public partial class med_accept : System.Web.UI.Page
             trn_adapter1.Fill(trn_dataset1);
             //*******Check whether it is purchased before
             qry_list = "select * from med_customer where hid=@hid and bill=@bill";
-            cmd = new SqlCommand(qry_list, cnn);
+            cmd = new SqlCommand(qry_list, cnn, tran);
             cmd.Parameters.AddWithValue("@hid", Convert.ToInt32(Session["hhid"].ToString()));
             cmd.Parameters.AddWithValue("@bill", lblbill.Text);
 
@@ -383,7 +386,7 @@ public partial class med_accept : System.Web.UI.Page
             trn_adapter2.SelectCommand = cmd;
             trn_adapter2.Fill(trn_dataset2);
             qry_list = "select * from mastermedicine where hid=@hid and  group_name=@grpname and medicineName=@medname and Medicine_Id=@medid";
-            cmd = new SqlCommand(qry_list, cnn);
+            cmd = new SqlCommand(qry_list, cnn, tran);
             cmd.Parameters.AddWithValue("@hid", Convert.ToInt32(Session["hhid"].ToString()));
             cmd.Parameters.AddWithValue("@grpname", lbl_grpname.Text);
             cmd.Parameters.AddWithValue("@medname", lbl_medname.Text);
@@ -420,7 +423,7 @@ public partial class med_accept : System.Web.UI.Page
                     //Update the remaining quantity in Master Table For outlet stock
 
                     qry_list = "update mastermedicine set outlet=@outlet where hid=@hid and  group_name=@grpname and medicineName=@medname and Medicine_Id=@medid";
-                    cmd = new SqlCommand(qry_list, cnn);
+                    cmd = new SqlCommand(qry_list, cnn, tran);
                     cmd.Parameters.AddWithValue("@outlet", Convert.ToInt32(out_stock));
                     cmd.Parameters.AddWithValue("@hid", Convert.ToInt32(Session["hhid"].ToString()));
                     cmd.Parameters.AddWithValue("@grpname", lbl_grpname.Text);
@@ -433,7 +436,7 @@ public partial class med_accept : System.Web.UI.Page
                     {
 
                         qry_list = "update out_medicine set s_date=@sdate,billno=@bill , send_info=@info,amount=@amount,send_status='1' where medid=@medid and  hid=@hid and pid=@pid and did=@did and p_date=@pdate";
-                        cmd = new SqlCommand(qry_list, cnn);
+                        cmd = new SqlCommand(qry_list, cnn, tran);
                         cmd.Parameters.AddWithValue("@sdate", dt.ToString());
                         cmd.Parameters.AddWithValue("@bill", lblbill.Text);
                         cmd.Parameters.AddWithValue("@info", TextBox2.Text);
@@ -451,7 +454,7 @@ public partial class med_accept : System.Web.UI.Page
                         {
 
                             qry_list = "insert into cus_mid_details values(@hid,@bill,@medid,@medname,@quantity,@amount,@date,@grpname,'1')";
-                            cmd = new SqlCommand(qry_list, cnn);
+                            cmd = new SqlCommand(qry_list, cnn, tran);
                             cmd.Parameters.AddWithValue("@hid", Convert.ToInt32(Session["hhid"].ToString()));
                             cmd.Parameters.AddWithValue("@bill", lblbill.Text);
                             cmd.Parameters.AddWithValue("@medid", lbl_medid.Text);
@@ -465,6 +468,7 @@ public partial class med_accept : System.Web.UI.Page
                             {
                                 if (trn_dataset2.Tables[0].Rows.Count > 0)
                                 {
+                                    tran.Commit();
                                     show_all();
                                     tbl_entryform.Visible = false;
                                     tbl_patient.Visible = false;
@@ -473,7 +477,7 @@ public partial class med_accept : System.Web.UI.Page
                                 else
                                 {
                                     qry_list = "insert into med_customer values(@hid,@bill,@pname,@docname,@phno,'----','0')";
-                                    cmd = new SqlCommand(qry_list, cnn);
+                                    cmd = new SqlCommand(qry_list, cnn, tran);
                                     cmd.Parameters.AddWithValue("@hid", Convert.ToInt32(Session["hhid"].ToString()));
                                     cmd.Parameters.AddWithValue("@bill", lblbill.Text);
                                     cmd.Parameters.AddWithValue("@pname", lbl_patient.Text);
@@ -482,6 +486,7 @@ public partial class med_accept : System.Web.UI.Page
                                     m = cmd.ExecuteNonQuery();
                                     if (m > 0)
                                     {
+                                        tran.Commit();
                                         show_all();
                                         tbl_entryform.Visible = false;
                                         tbl_patient.Visible = false;
@@ -532,6 +537,7 @@ public partial class med_accept : System.Web.UI.Page
         catch (Exception ex)
         {
             ex.Message.ToString();
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "getalert", "<script language='javascript'> alert('Updation Faild. Try Again Later.');</script>");
         }
         finally
         {

@@ -115,12 +115,14 @@ public class MedAcceptTests
     }
 
     [Fact]
-    public async Task Sell_refuses_more_than_the_outlet_stock_and_a_medicine_missing_from_the_master()
+    public async Task Sell_refuses_more_than_the_outlet_stock_and_a_medicine_missing_from_the_master_and_undoes_a_failed_sale()
     {
         int hid = Db.NewHospital();
         Db.Stock(hid, "Tablet", "M1", "Paracetamol", 100, 10);
+        Db.Stock(hid, "Tablet", "M2", "Aspirin", 50, 5);
         Db.Prescribe(hid, "P1", "M1", "Paracetamol", 11);
         Db.Prescribe(hid, "P1", "M9", "Unlisted", 1);
+        Db.Prescribe(hid, "P1", "M2", "Aspirin", 1);
         var browser = await Patient(hid, "P1");
 
         await browser.ClickInRow("Paracetamol", "LinkButton3");
@@ -133,8 +135,12 @@ public class MedAcceptTests
         Assert.Contains("alert('Unit(s) Should Be Less Than The Available Unit(s).')", browser.Page);
         await Sell(browser, "Unlisted", "5");
         Assert.Contains("alert('No Medicine Found.Change The Medicine With The Help Of EDIT Option.')", browser.Page);
+        // an info longer than its column fails the sale after the stock was taken off
+        await browser.ClickInRow("Aspirin", "LinkButton3");
+        await browser.Click("ImageButton1", ("TextBox2", new string('x', 501)), ("TextBox3", "5"));
+        Assert.Contains("alert('Updation Faild. Try Again Later.')", browser.Page);
 
-        Assert.Equal(10, Db.Scalar("select outlet from mastermedicine where hid=$1", hid));
+        Assert.Equal("10 5", Db.Scalar("select string_agg(outlet::text, ' ' order by Medicine_Id) from mastermedicine where hid=$1", hid));
         Assert.Equal(0L, Db.Scalar("select count(*) from out_medicine where hid=$1 and send_status<>'0'", hid));
         Assert.Equal(0L, Db.Scalar("select count(*) from cus_mid_details where hid=$1", hid));
         Assert.Equal(0L, Db.Scalar("select count(*) from med_customer where hid=$1", hid));
