@@ -335,6 +335,9 @@ public partial class med_accept : System.Web.UI.Page
         catch (Exception ex)
         {
             ex.Message.ToString();
+            gv_outmed.Visible = false;
+            tbl_amount.Visible = false;
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "getalert", "<script language='javascript'> alert('The Medicines Could Not Be Shown. Try Again Later.');</script>");
         }
         finally
         {
@@ -897,6 +900,7 @@ public partial class med_accept : System.Web.UI.Page
         catch (Exception ex)
         {
             ex.Message.ToString();
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "getalert", "<script language='javascript'> alert('Updation Faild. Try Again Later.');</script>");
         }
         finally
         {
@@ -1007,7 +1011,7 @@ public partial class med_accept : System.Web.UI.Page
                     int i = cmd.ExecuteNonQuery();
                     if (i > 0)
                     {
-                        Response.Redirect("print_doctor_medicine.aspx?bill=" + lblbill.Text + "& hid=" + Session["hhid"].ToString() + "&pid=" + DropDownList1.SelectedItem.ToString());
+                        Response.Redirect("print_doctor_medicine.aspx?bill=" + lblbill.Text + "&hid=" + Session["hhid"].ToString() + "&pid=" + DropDownList1.SelectedItem.ToString());
                     }
                 }
             }
@@ -1023,6 +1027,7 @@ public partial class med_accept : System.Web.UI.Page
         catch (Exception ex)
         {
             ex.Message.ToString();
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "getalert", "<script language='javascript'> alert('The Bill Could Not Be Made. Try Again Later.');</script>");
         }
         finally
         {

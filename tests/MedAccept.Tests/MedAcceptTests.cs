@@ -210,6 +210,8 @@ public class MedAcceptTests
 
         await browser.PostBack("lnk_cancel");
         Assert.False(browser.Shows("DropDownList2"));
+        await browser.Click("ImageButton2", ("txtquantity", "five"));
+        Assert.Contains("alert('Updation Faild. Try Again Later.')", browser.Page);
         await browser.Click("ImageButton2", ("txtquantity", "5"));
         Assert.Equal("Tablet M1 Paracetamol 5", Prescription(hid));
 
@@ -234,11 +236,23 @@ public class MedAcceptTests
         Assert.Equal(HttpStatusCode.Found, browser.Response.StatusCode);
         Assert.Equal("65.5", Db.Scalar("select amount from med_customer where hid=$1 and bill=$2", hid, bill));
         string print = browser.Response.Headers.Location!.OriginalString;
-        Assert.StartsWith($"/print_doctor_medicine.aspx?bill={bill}&", print);
+        Assert.Equal($"/print_doctor_medicine.aspx?bill={bill}&hid={hid}&pid=P1", print);
 
         await browser.Get(print);
         Assert.Equal((bill, "P1", "Ravi Kumar", "Dr. Sen", "65.5"),
             (browser.Text("lbl_bill"), browser.Text("lbl_pid"), browser.Text("lbl_patient"), browser.Text("lbl_doctor"), browser.Text("lbl_amount")));
         Assert.Matches("<td>Paracetamol</td><td>4</td><td>40</td>.*<td>Aspirin</td><td>1</td><td>25.5</td>", browser.Page.ReplaceLineEndings(""));
+    }
+
+    [Fact]
+    public async Task A_medicine_sold_without_an_amount_makes_the_grid_and_the_print_say_that_they_failed()
+    {
+        var (browser, _, _) = await TwoMedicines();
+        await Sell(browser, "Paracetamol", "40");
+        await Sell(browser, "Aspirin", "");
+        Assert.Contains("alert('The Medicines Could Not Be Shown. Try Again Later.')", browser.Page);
+        Assert.False(browser.Shows("gv_outmed"));
+        await browser.PostBack("LinkButton2");
+        Assert.Contains("alert('The Bill Could Not Be Made. Try Again Later.')", browser.Page);
     }
 }
