@@ -219,9 +219,17 @@ public partial class med_accept : System.Web.UI.Page
                 if (bill == "----")
                 {
                     Random rand1 = new Random();
-                    int u = rand1.Next();
-                    string k1 = u.ToString();
-                    k1 = "OUT-MED" + k1.Substring(2, 5);
+                    string k1;
+                    do
+                    {
+                        int u = rand1.Next();
+                        k1 = u.ToString("D10"); // padded to ten digits, so that a small number has five digits from the third on too
+                        k1 = "OUT-MED" + k1.Substring(2, 5);
+                        //*********** A bill number that the hospital has given already is drawn again
+                        cmd = new SqlCommand("select count(*) from out_medicine where hid=@hid and billno=@billno", cnn);
+                        cmd.Parameters.AddWithValue("@hid", Convert.ToInt32(Session["hhid"].ToString()));
+                        cmd.Parameters.AddWithValue("@billno", k1);
+                    } while (Convert.ToInt32(cmd.ExecuteScalar()) > 0);
 
 
                     //*********** Set the new bill number on the patient's medicines
@@ -801,7 +809,7 @@ public partial class med_accept : System.Web.UI.Page
         else if (DropDownList2.SelectedIndex == 0)
         {
             DropDownList3.Visible = false;
-            DropDownList3.Controls.Clear();
+            DropDownList3.Items.Clear();
             this.Page.ClientScript.RegisterStartupScript(this.GetType(), "getalert", "<script language='javascript'> alert('Please Select The Group Name Atfirst.');</script>");
         }
     }
