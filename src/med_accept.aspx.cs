@@ -110,7 +110,7 @@ public partial class med_accept : System.Web.UI.Page
             date = dtime.ToString().Substring(0, dtime.ToString().IndexOf(' '));
             time = dtime.ToString().Substring(dtime.ToString().IndexOf(' '));
 
-            ViewState["time"] = date.ToString();
+            ViewState["time"] = date;
 
         }
         catch (Exception ex)
@@ -236,13 +236,13 @@ public partial class med_accept : System.Web.UI.Page
 
                     qry_list = "update out_medicine set billno=@billno where hid=@hid and pid=@pid";
                     cmd = new SqlCommand(qry_list, cnn);
-                    cmd.Parameters.AddWithValue("@billno", k1.ToString());
+                    cmd.Parameters.AddWithValue("@billno", k1);
                     cmd.Parameters.AddWithValue("@hid", Convert.ToInt32(Session["hhid"].ToString()));
                     cmd.Parameters.AddWithValue("@pid", DropDownList1.SelectedItem.ToString());
                     int n = cmd.ExecuteNonQuery();
                     if (n > 0)
                     {
-                        lblbill.Text = k1.ToString();
+                        lblbill.Text = k1;
                         qry_list = "select * from out_medicine where hid=@hid and pid=@pid";
                         cmd = new SqlCommand(qry_list, cnn);
                         cmd.Parameters.AddWithValue("@hid", Convert.ToInt32(Session["hhid"].ToString()));
@@ -429,13 +429,13 @@ public partial class med_accept : System.Web.UI.Page
                 {
 
                     out_stock = Convert.ToInt32(trn_dataset.Tables[0].Rows[0]["outlet"].ToString());
-                    out_stock = Convert.ToInt32(Convert.ToInt32(out_stock) - Convert.ToInt32(lbl_quantity.Text));
+                    out_stock = out_stock - Convert.ToInt32(lbl_quantity.Text);
                     DateTime dt = Convert.ToDateTime(ViewState["time"].ToString());
                     //Update the remaining quantity in Master Table For outlet stock
 
                     qry_list = "update mastermedicine set outlet=@outlet where hid=@hid and  group_name=@grpname and medicineName=@medname and Medicine_Id=@medid";
                     cmd = new SqlCommand(qry_list, cnn, tran);
-                    cmd.Parameters.AddWithValue("@outlet", Convert.ToInt32(out_stock));
+                    cmd.Parameters.AddWithValue("@outlet", out_stock);
                     cmd.Parameters.AddWithValue("@hid", Convert.ToInt32(Session["hhid"].ToString()));
                     cmd.Parameters.AddWithValue("@grpname", lbl_grpname.Text);
                     cmd.Parameters.AddWithValue("@medname", lbl_medname.Text);
@@ -849,7 +849,7 @@ public partial class med_accept : System.Web.UI.Page
             mid = DropDownList3.SelectedItem.ToString();
 
 
-            presid = DropDownList3.SelectedValue.ToString();
+            presid = DropDownList3.SelectedValue;
         }
         else
         {
@@ -1008,7 +1008,7 @@ public partial class med_accept : System.Web.UI.Page
                     cmd.Parameters.AddWithValue("@hid", Convert.ToInt32(Session["hhid"].ToString()));
                     cmd.Parameters.AddWithValue("@pid", DropDownList1.SelectedItem.ToString());
                     cmd.CommandType = CommandType.Text;
-                    string amt = Convert.ToString(cmd.ExecuteScalar().ToString());
+                    string amt = cmd.ExecuteScalar().ToString();
 
                     qry_list = "update med_customer set amount=@amount where hid=@hid and bill=@bill";
                     cmd = new SqlCommand(qry_list, cnn);
