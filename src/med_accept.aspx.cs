@@ -96,12 +96,10 @@ public partial class med_accept : System.Web.UI.Page
         try
         {
             cnn.Open();
-            SqlCommand cmd = null;
-            cmd = new SqlCommand("HOS_righttime", cnn);
+            SqlCommand cmd = new SqlCommand("HOS_righttime", cnn);
             cmd.CommandType = CommandType.StoredProcedure;
 
-            SqlParameter param = new SqlParameter();
-            param = new SqlParameter("@hid", SqlDbType.Int);
+            SqlParameter param = new SqlParameter("@hid", SqlDbType.Int);
             param.Direction = ParameterDirection.Input;
             param.Value = Session["hhid"].ToString();
             cmd.Parameters.Add(param);
