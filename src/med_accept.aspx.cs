@@ -815,7 +815,7 @@ public partial class med_accept : System.Web.UI.Page
     #region Edit Send
     protected void ImageButton2_Click(object sender, ImageClickEventArgs e)
     {
-        string grp = "", presid = "", mid = "";
+        string grp = "", medid = "", medname = "";
 
         if (DropDownList2.Visible)
         {
@@ -844,15 +844,15 @@ public partial class med_accept : System.Web.UI.Page
         if (DropDownList3.Visible && DropDownList3.SelectedIndex != 0)
         {
 
-            mid = DropDownList3.SelectedItem.ToString();
+            medname = DropDownList3.SelectedItem.ToString();
 
 
-            presid = DropDownList3.SelectedValue;
+            medid = DropDownList3.SelectedValue;
         }
         else
         {
-            mid = Label4.Text;
-            presid = ViewState["medid"].ToString();
+            medname = Label4.Text;
+            medid = ViewState["medid"].ToString();
         }
         string s = common.connect();
         SqlConnection cnn = new SqlConnection(s);
@@ -873,9 +873,9 @@ public partial class med_accept : System.Web.UI.Page
 
             cmd = new SqlCommand(qry_list, cnn);
             cmd.Parameters.AddWithValue("@newquantity", txtquantity.Text);
-            cmd.Parameters.AddWithValue("@newmedid", presid);
+            cmd.Parameters.AddWithValue("@newmedid", medid);
             cmd.Parameters.AddWithValue("@newgrpname", grp);
-            cmd.Parameters.AddWithValue("@newmedname", mid);
+            cmd.Parameters.AddWithValue("@newmedname", medname);
             cmd.Parameters.AddWithValue("@pid", Label6.Text);
             cmd.Parameters.AddWithValue("@hid", Convert.ToInt32(Session["hhid"].ToString()));
             cmd.Parameters.AddWithValue("@grpname", ViewState["grpname"].ToString());
