@@ -216,17 +216,17 @@ public partial class med_accept : System.Web.UI.Page
                 }
                 if (bill == "----")
                 {
-                    Random rand1 = new Random();
-                    string k1;
+                    Random rand = new Random();
+                    string billno;
                     do
                     {
-                        int u = rand1.Next();
-                        k1 = u.ToString("D10"); // padded to ten digits, so that a small number has five digits from the third on too
-                        k1 = "OUT-MED" + k1.Substring(2, 5);
+                        int u = rand.Next();
+                        billno = u.ToString("D10"); // padded to ten digits, so that a small number has five digits from the third on too
+                        billno = "OUT-MED" + billno.Substring(2, 5);
                         //*********** A bill number that the hospital has given already is drawn again
                         cmd = new SqlCommand("select count(*) from out_medicine where hid=@hid and billno=@billno", cnn);
                         cmd.Parameters.AddWithValue("@hid", Convert.ToInt32(Session["hhid"].ToString()));
-                        cmd.Parameters.AddWithValue("@billno", k1);
+                        cmd.Parameters.AddWithValue("@billno", billno);
                     } while (Convert.ToInt32(cmd.ExecuteScalar()) > 0);
 
 
@@ -234,13 +234,13 @@ public partial class med_accept : System.Web.UI.Page
 
                     qry_list = "update out_medicine set billno=@billno where hid=@hid and pid=@pid";
                     cmd = new SqlCommand(qry_list, cnn);
-                    cmd.Parameters.AddWithValue("@billno", k1);
+                    cmd.Parameters.AddWithValue("@billno", billno);
                     cmd.Parameters.AddWithValue("@hid", Convert.ToInt32(Session["hhid"].ToString()));
                     cmd.Parameters.AddWithValue("@pid", DropDownList1.SelectedItem.ToString());
                     int n = cmd.ExecuteNonQuery();
                     if (n > 0)
                     {
-                        lblbill.Text = k1;
+                        lblbill.Text = billno;
                         qry_list = "select * from out_medicine where hid=@hid and pid=@pid";
                         cmd = new SqlCommand(qry_list, cnn);
                         cmd.Parameters.AddWithValue("@hid", Convert.ToInt32(Session["hhid"].ToString()));
